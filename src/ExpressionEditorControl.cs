@@ -255,7 +255,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     ranges = _document.FindAll("#", SearchOptions.None);
                     for (int i = 0; i < ranges.Length / 2; ++i)
                     {
-                        if (ranges[i].Length > 0 && !IsRangeInTokens(ranges[i], tokens))
+                        if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                         {
                             if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                             {
@@ -270,7 +270,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     ranges = _document.FindAll("'", SearchOptions.None);
                     for (int i = 0; i < ranges.Length / 2; ++i)
                     {
-                        if (ranges[i].Length > 0 && !IsRangeInTokens(ranges[i], tokens))
+                        if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                         {
                             if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                             {
@@ -285,7 +285,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     ranges = _document.FindAll("\"", SearchOptions.None);
                     for (int i = 0; i < ranges.Length / 2; ++i)
                     {
-                        if (ranges[i].Length > 0 && !IsRangeInTokens(ranges[i], tokens))
+                        if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                         {
                             if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                             {
@@ -613,7 +613,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
 
         public void UpdateHistory()
         {
-             UpdateHistory(Expression, false);
+             UpdateHistory(Expression);
         }
 
         public void InjectFactory(IUserFunctionFactory factory, IList<FunctionInfo> factoryFunctions)
@@ -763,8 +763,8 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
 
                 var start = richEditControlExpression.Document.Selection.Start;
                 richEditControlExpression.Document.InsertText(start, insertText);
-                // Sets the caret back to the insert point with an empty selection; the inserted
-                // text is left after the caret.
+                // InsertText has moved start past the inserted text, so the caret is left just
+                // after it with an empty selection.
                 richEditControlExpression.Document.Selection = richEditControlExpression.Document.CreateRange(start, 0);
             }
         }
@@ -858,8 +858,8 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     var start = richEditControlExpression.Document.Selection.Start;
 
                     richEditControlExpression.Document.InsertText(start, functionInsert);
-                    // Puts the caret just after the opening bracket. The insert position does not
-                    // move with the inserted text, so this offset can point before the bracket.
+                    // Puts the caret just after the opening bracket. InsertText has moved start past
+                    // the inserted text, so the offset is counted back from its end.
                     start = richEditControlExpression.Document.CreatePosition(start.ToInt() - functionInsert.Length + functionInsert.IndexOf('(') + 1);
                     richEditControlExpression.Document.Selection = richEditControlExpression.Document.CreateRange(start, 0);
                 }
@@ -1057,16 +1057,16 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                             // just before that point to the end of the line.
                             if (startChar == endChar && errors.Count == 1)
                             {
-                                var token = tokens[error.StartLine - 1].Substring(Math.Max(startChar - 1, 0));
+                                var token = tokens[error.StartLine - 1].Substring(System.Math.Max(startChar - 1, 0));
                                 endChar = token.Length;
 
-                                DocumentRange range = richEditControlExpression.Document.CreateRange(Math.Max(startChar - 1, 0), endChar + 1);
+                                DocumentRange range = richEditControlExpression.Document.CreateRange(System.Math.Max(startChar - 1, 0), endChar + 1);
 
                                 _customSyntaxHighlightService.AddError(range);
                             }
                             else
                             {
-                                DocumentRange range = richEditControlExpression.Document.CreateRange(Math.Max(startChar - 1, 0), endChar - startChar + 1);
+                                DocumentRange range = richEditControlExpression.Document.CreateRange(System.Math.Max(startChar - 1, 0), endChar - startChar + 1);
 
                                 _customSyntaxHighlightService.AddError(range);
                             }
@@ -1077,6 +1077,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
 
             // Disabled last, so one tick validates once for each burst of edits.
             _timer.Enabled = false;
+            _customSyntaxHighlightService.ForceExecute();
         }
 
         private void ComboBoxEdit_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)

@@ -4,7 +4,6 @@ using System.Data;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
-using DevExpress.XtraTreeList.Nodes.Operations;
 using LANNOLOR.Math.Expression;
 using DevExpress.XtraRichEdit;
 namespace LANNOLOR.Amelia.Tools.ExpressionEditor
