@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -49,6 +50,7 @@ namespace DevExpress.XtraRichEdit
     {
         private readonly Dictionary<Type, object> _services = new Dictionary<Type, object>();
         private bool _highlighting;
+        private List<SyntaxHighlightToken> _underlinedTokens = new List<SyntaxHighlightToken>();
 
         public RichEditControl()
         {
@@ -119,18 +121,42 @@ namespace DevExpress.XtraRichEdit
             {
                 foreach (var token in tokens)
                 {
-                    var properties = token.Properties;
                     Select(token.Start, token.Length);
-                    // The underline is drawn in the colour of the text, so an underline colour
-                    // stands in for a text colour that is not set.
-                    SelectionColor = properties.ForeColor.IsEmpty ? properties.UnderlineColor : properties.ForeColor;
-                    SelectionFont = new Font(Font, properties.Underline == UnderlineType.None ? FontStyle.Regular : FontStyle.Underline);
+                    SelectionColor = token.Properties.ForeColor.IsEmpty ? ForeColor : token.Properties.ForeColor;
                 }
+
+                _underlinedTokens = tokens.Where(t => t.Properties.Underline != UnderlineType.None && t.Length > 0).ToList();
             }
             finally
             {
                 Select(start, length);
                 _highlighting = false;
+                Invalidate();
+            }
+        }
+
+        /// <summary>Draws the underlines, dashed, under the text that the text box has painted.</summary>
+        protected override void WndProc(ref Message m)
+        {
+            const int paintMessage = 0x000F;
+            base.WndProc(ref m);
+            if (m.Msg != paintMessage || _underlinedTokens.Count == 0)
+            {
+                return;
+            }
+
+            using (var graphics = CreateGraphics())
+            {
+                foreach (var token in _underlinedTokens.Where(t => t.End <= TextLength))
+                {
+                    var start = GetPositionFromCharIndex(token.Start);
+                    var last = GetPositionFromCharIndex(token.End - 1);
+                    int y = start.Y + Font.Height;
+                    using (var pen = new Pen(token.Properties.UnderlineColor) { DashStyle = DashStyle.Dash })
+                    {
+                        graphics.DrawLine(pen, start.X, y, last.X + TextRenderer.MeasureText(Text.Substring(token.End - 1, 1), Font, Size.Empty, TextFormatFlags.NoPadding).Width, y);
+                    }
+                }
             }
         }
 
