@@ -23,12 +23,10 @@ namespace DevExpress.Utils
     {
         public ToolTipControlInfo(object @object, string text, string title)
         {
-            Object = @object;
             Text = text;
             Title = title;
         }
 
-        public object Object { get; }
         public string Text { get; }
         public string Title { get; }
 
