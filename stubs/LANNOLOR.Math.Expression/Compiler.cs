@@ -199,10 +199,10 @@ namespace LANNOLOR.Math.Expression
             Next();
         }
 
-        /// <summary>The error about the tokens from index first through the last one read.</summary>
-        private Type AddError(int first, string message)
+        /// <summary>The error about the tokens from index first up to index end, which is left out.</summary>
+        private Type AddError(int first, int end, string message)
         {
-            var last = _tokens[_next - 1];
+            var last = _tokens[end - 1];
             Errors.Add(Error(_tokens[first].Index, last.Index + last.Text.Length - _tokens[first].Index, message));
             return null;
         }
@@ -329,7 +329,7 @@ namespace LANNOLOR.Math.Expression
                 Type type;
                 return _variables.TryGetValue(token.Text.Substring(1, token.Text.Length - 2), out type)
                     ? type
-                    : AddError(_next - 1, string.Format("Unknown variable {0}", token.Text));
+                    : AddError(_next - 1, _next, string.Format("Unknown variable {0}", token.Text));
             }
 
             if (token.Kind == "name" && IsOperator("("))
@@ -377,12 +377,12 @@ namespace LANNOLOR.Math.Expression
             if (function == null)
             {
                 return _userFunctionFactories.Select(f => f.GetReturnType(name, arguments.ToArray())).FirstOrDefault(t => t != null)
-                    ?? AddError(nameIndex, string.Format("Unknown function {0} for these arguments", name));
+                    ?? AddError(nameIndex, _next, string.Format("Unknown function {0} for these arguments", name));
             }
 
             if (arguments.Count < function.RequiredArguments || arguments.Count > function.ArgumentTypes.Length)
             {
-                return AddError(nameIndex, string.Format("{0} takes the arguments ({1})", name, function.Arguments));
+                return AddError(nameIndex, _next, string.Format("{0} takes the arguments ({1})", name, function.Arguments));
             }
 
             for (int i = 0; i < arguments.Count; ++i)
@@ -390,11 +390,7 @@ namespace LANNOLOR.Math.Expression
                 var expected = function.ArgumentTypes[i];
                 if (arguments[i] != expected && !(expected == typeof(double) && IsNumber(arguments[i])))
                 {
-                    var end = _next;
-                    _next = argumentEnds[i];
-                    AddError(argumentStarts[i], string.Format("Argument {0} of {1} must be {2}, not {3}", i + 1, name, expected.Name, arguments[i].Name));
-                    _next = end;
-                    return null;
+                    return AddError(argumentStarts[i], argumentEnds[i], string.Format("Argument {0} of {1} must be {2}, not {3}", i + 1, name, expected.Name, arguments[i].Name));
                 }
             }
 
