@@ -324,7 +324,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     // Matches numbers that stand alone, bounded by whitespace, a comma, a bracket
                     // or either end of the text. The pattern can also match empty text, and such
                     // matches are dropped by the length check below.
-                    var rx = new Regex(@"(?:^|(?<=\s|,|\(*))[0-9]*\.?[0-9]*(?=\s|,|\)|$)");
+                    var rx = new Regex(@"(?:^|(?<=\s|,|\())[0-9]*\.?[0-9]*(?=\s|,|\)|$)");
                     ranges = _document.FindAll(rx);
 
                     for (int i = 0; i < ranges.Length; ++i)
@@ -1139,6 +1139,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
 
             if (end.ToInt() < start.ToInt())
             {
+                richEditControlExpression.Document.CaretPosition.EndUpdateDocument(doc);
                 toolTipController1.HideHint();
                 return;
             }

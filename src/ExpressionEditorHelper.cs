@@ -42,8 +42,8 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                 case DbType.UInt16:
                 case DbType.UInt32:
                 case DbType.UInt64:
-                    // Unsigned types map to uint, which is not in SupportedDataTypes.
-                    return typeof(uint);
+                    // Unsigned types map to int too, as uint is not in SupportedDataTypes.
+                    return typeof(int);
                 case DbType.Boolean:
                     return typeof(bool);
                 case DbType.String:

@@ -11,7 +11,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor.Tests
         [InlineData(DbType.Single, typeof(double))]
         [InlineData(DbType.Time, typeof(DateTime))]
         [InlineData(DbType.Int64, typeof(int))]
-        [InlineData(DbType.UInt16, typeof(uint))]
+        [InlineData(DbType.UInt32, typeof(int))]
         [InlineData(DbType.Boolean, typeof(bool))]
         [InlineData(DbType.String, typeof(string))]
         [InlineData(DbType.Object, typeof(object))]
