@@ -257,12 +257,9 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     {
                         if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                         {
-                            if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
+                            if (ranges[i * 2 + 1].Length > 0 && !IsRangeInTokens(ranges[i * 2 + 1], tokens))
                             {
-                                if (ranges[i * 2 + 1].Length > 0 && !IsRangeInTokens(ranges[i * 2 + 1], tokens))
-                                {
-                                    tokens.Add(new SyntaxHighlightToken(ranges[i * 2].Start.ToInt(), ranges[i * 2 + 1].Start.ToInt() - ranges[i * 2].Start.ToInt() + 1, _parameterSettings));
-                                }
+                                tokens.Add(new SyntaxHighlightToken(ranges[i * 2].Start.ToInt(), ranges[i * 2 + 1].Start.ToInt() - ranges[i * 2].Start.ToInt() + 1, _parameterSettings));
                             }
                         }
                     }
@@ -272,12 +269,9 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     {
                         if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                         {
-                            if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
+                            if (ranges[i * 2 + 1].Length > 0 && !IsRangeInTokens(ranges[i * 2 + 1], tokens))
                             {
-                                if (ranges[i * 2 + 1].Length > 0 && !IsRangeInTokens(ranges[i * 2 + 1], tokens))
-                                {
-                                    tokens.Add(new SyntaxHighlightToken(ranges[i * 2].Start.ToInt(), ranges[i * 2 + 1].Start.ToInt() - ranges[i * 2].Start.ToInt() + 1, _parameterSettings));
-                                }
+                                tokens.Add(new SyntaxHighlightToken(ranges[i * 2].Start.ToInt(), ranges[i * 2 + 1].Start.ToInt() - ranges[i * 2].Start.ToInt() + 1, _parameterSettings));
                             }
                         }
                     }
@@ -287,12 +281,9 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     {
                         if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
                         {
-                            if (ranges[i * 2].Length > 0 && !IsRangeInTokens(ranges[i * 2], tokens))
+                            if (ranges[i * 2 + 1].Length > 0 && !IsRangeInTokens(ranges[i * 2 + 1], tokens))
                             {
-                                if (ranges[i * 2 + 1].Length > 0 && !IsRangeInTokens(ranges[i * 2 + 1], tokens))
-                                {
-                                    tokens.Add(new SyntaxHighlightToken(ranges[i * 2].Start.ToInt(), ranges[i * 2 + 1].Start.ToInt() - ranges[i * 2].Start.ToInt() + 1, _parameterSettings));
-                                }
+                                tokens.Add(new SyntaxHighlightToken(ranges[i * 2].Start.ToInt(), ranges[i * 2 + 1].Start.ToInt() - ranges[i * 2].Start.ToInt() + 1, _parameterSettings));
                             }
                         }
                     }
