@@ -908,10 +908,10 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
             richEditControlExpression.Focus();
         }
 
-        private int GetIndexFromPosition(string[] text, int lineNum, int charNum)
+        private int GetIndexFromPosition(string[] lines, int lineNum, int charNum)
         {
             // lineNum and charNum count from 1. A position past the end of the text gives -1.
-            if (lineNum > text.Length || charNum > text[lineNum - 1].Length)
+            if (lineNum > lines.Length || charNum > lines[lineNum - 1].Length)
             {
                 return -1;
             }
@@ -919,7 +919,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
             int result = 0;
             for (int i = 0; i < lineNum - 1; i++)
             {
-                result += text[i].Length;
+                result += lines[i].Length;
             }
             // Adds lineNum - 1 to cover the line breaks removed by the split, with one character
             // for each earlier line.
@@ -1027,7 +1027,7 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
             {
                 // Lines are split on '\n' to match the line and column numbering of the compiler
                 // errors.
-                var tokens = (richEditControlExpression).Text.Split(new[] { '\n' });
+                var lines = richEditControlExpression.Text.Split(new[] { '\n' });
                 foreach (var error in errors)
                 {
                     // Errors with no position, such as an unsupported type, are listed but not
@@ -1040,16 +1040,16 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                     {
                         listBoxErrors.Items.Add(error.ToString());
 
-                        var startChar = GetIndexFromPosition(tokens, error.StartLine, error.StartChar);
-                        var endChar = GetIndexFromPosition(tokens, error.EndLine, error.EndChar);
+                        var startChar = GetIndexFromPosition(lines, error.StartLine, error.StartChar);
+                        var endChar = GetIndexFromPosition(lines, error.EndLine, error.EndChar);
                         if (startChar != -1 && endChar != -1)
                         {
                             // When there is a single error at one point, the underline runs from
                             // just before that point to the end of the line.
                             if (startChar == endChar && errors.Count == 1)
                             {
-                                var token = tokens[error.StartLine - 1].Substring(System.Math.Max(startChar - 1, 0));
-                                endChar = token.Length;
+                                var restOfLine = lines[error.StartLine - 1].Substring(System.Math.Max(startChar - 1, 0));
+                                endChar = restOfLine.Length;
 
                                 DocumentRange range = richEditControlExpression.Document.CreateRange(System.Math.Max(startChar - 1, 0), endChar + 1);
 
