@@ -33,16 +33,14 @@ namespace LANNOLOR.Amelia.Tools.ExpressionEditor
                 case DbType.DateTime:
                 case DbType.Time:
                     return typeof(DateTime);
-                // Int64 maps to int as well, so the mapped type cannot hold 64-bit values outside
-                // the int range.
+                // Int64 and the unsigned types map to int as well (uint is not in
+                // SupportedDataTypes), so the mapped type cannot hold values outside the int range.
                 case DbType.Int16:
                 case DbType.Int32:
                 case DbType.Int64:
-                    return typeof(int);
                 case DbType.UInt16:
                 case DbType.UInt32:
                 case DbType.UInt64:
-                    // Unsigned types map to int too, as uint is not in SupportedDataTypes.
                     return typeof(int);
                 case DbType.Boolean:
                     return typeof(bool);
